@@ -41,6 +41,23 @@ namespace RentaTix
             return Contains(list, entry);
         }
 
+        /// <summary>
+        /// Stores the entry that ContainsChecksum looks for, keeping the newest maximumCount.
+        /// </summary>
+        public static void UpdateChecksum(string fileName, Tail tail)
+        {
+            byte[] bytes = BitConverter.GetBytes(tail.timestamp.ToBinary());
+            uint checksum = Adler32.ComputeChecksum(bytes, tail.contentChecksum);
+            string playerPrefsKey = GetPlayerPrefsKey(fileName);
+            string list = PlayerPrefs.GetString(playerPrefsKey, "") + checksum.ToString("d", CultureInfo.InvariantCulture) + terminator;
+            string[] entries = list.Split(new[] { terminator }, StringSplitOptions.RemoveEmptyEntries);
+            if (entries.Length > maximumCount)
+            {
+                list = string.Join(terminator.ToString(), entries, entries.Length - maximumCount, maximumCount) + terminator;
+            }
+            PlayerPrefs.SetString(playerPrefsKey, list);
+        }
+
         private static bool Contains(string contentTimeStampChecksumsString, string entryWithTerminator)
         {
             int i = 0;
