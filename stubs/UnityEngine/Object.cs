@@ -225,9 +225,9 @@ namespace UnityEngine
 		{
 			foreach (Transform child in transform.children.ToArray())
 				child.gameObject.DestroyHierarchy();
-			foreach (Component c in components.ToArray())
+			foreach (Component c in components.Skip(1).ToArray())
 				DestroyComponent(c);
-			destroyed = true;
+			destroyed = transform.destroyed = true;
 			transform.parent = null;
 			all.Remove(this);
 		}
