@@ -615,6 +615,8 @@ namespace RentaTix
             return new MonoFileSystemHandler();
 #elif UNITY_SWITCH
             return new SwitchFileSystemHandler();
+#elif UNITY_IOS
+            return FindObjectOfType(typeof(iCloudFileSystemHandler)) as iCloudFileSystemHandler;
 #else
             return null;
 #endif

@@ -15,52 +15,127 @@ namespace RentaTix
 
         private bool isInitialized;
 
+        /// <summary>
+        /// The container's files and their write times as last seen, to notice changes.
+        /// </summary>
+        private string containerSnapshot;
+
 	    public event Action FileSystemChanged;
 
 	    public event Action<bool> FileSystemAvailabilityChanged;
 
 	    public string icloudContainerPath { get; private set; }
 
-	    /// <summary>
-	    /// Always false as shown, so every cloud branch in the handler that checks this is skipped.
-	    /// </summary>
 	    public bool FileSystemIsAvailable
 	    {
 		    get
 		    {
-			    return false;
+			    if (isFileSystemAvailable == null)
+			    {
+				    isFileSystemAvailable = iCloudContainer.IsAvailable();
+			    }
+			    return isFileSystemAvailable.Value;
 		    }
 	    }
 
 	    public void Initialize()
 	    {
-        }
-
-        public void WriteAllBytes(string filename, byte[] bytes)
-        {
+            icloudContainerPath = iCloudContainer.path;
+            isFileSystemAvailable = null;
+            wasFileSystemAvailable = FileSystemIsAvailable;
+            containerSnapshot = TakeSnapshot();
+            isInitialized = true;
         }
 
         /// <summary>
-        /// Yields once and never fills get, so a caller reading get.bytes after it gets whatever
-        /// the container held before.
+        /// Polls the container once a frame: a change of availability, or else of its files,
+        /// raises the matching event.
+        /// </summary>
+        private void Update()
+        {
+            if (!isInitialized)
+                return;
+            isFileSystemAvailable = null;
+            if (FileSystemIsAvailable != wasFileSystemAvailable)
+            {
+                wasFileSystemAvailable = FileSystemIsAvailable;
+                containerSnapshot = TakeSnapshot();
+                if (FileSystemAvailabilityChanged != null)
+                    FileSystemAvailabilityChanged(wasFileSystemAvailable);
+                return;
+            }
+            var snapshot = TakeSnapshot();
+            if (snapshot == containerSnapshot)
+                return;
+            containerSnapshot = snapshot;
+            if (FileSystemChanged != null)
+                FileSystemChanged();
+        }
+
+        private string TakeSnapshot()
+        {
+            if (!FileSystemIsAvailable)
+                return "";
+            var files = Directory.GetFiles(icloudContainerPath, "*", SearchOption.AllDirectories);
+            Array.Sort(files, StringComparer.Ordinal);
+            var snapshot = new System.Text.StringBuilder();
+            foreach (var file in files)
+                snapshot.Append(file).Append(' ').Append(File.GetLastWriteTimeUtc(file).Ticks).Append(' ').Append(new FileInfo(file).Length).Append('\n');
+            return snapshot.ToString();
+        }
+
+        private string GetCloudPath(string filename)
+        {
+            return Path.Combine(icloudContainerPath, filename);
+        }
+
+        /// <summary>
+        /// Our own writes are taken into the snapshot, so they do not read as a change from
+        /// elsewhere.
+        /// </summary>
+        public void WriteAllBytes(string filename, byte[] bytes)
+        {
+            var path = GetCloudPath(filename);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, bytes);
+            containerSnapshot = TakeSnapshot();
+        }
+
+        /// <summary>
+        /// Waits while the file is only pending, then fills get.
         /// </summary>
         public IEnumerator ReadAllBytes(string filename, Async_Get get)
         {
-	        yield return null;
+            var path = GetCloudPath(filename);
+            while (!File.Exists(path) && File.Exists(GetCloudPath(GetPendingFilename(filename))))
+            {
+                yield return null;
+            }
+            if (File.Exists(path))
+            {
+                get.bytes = File.ReadAllBytes(path);
+                get.result = RentaTixActionResult.Ok;
+            }
+            else
+            {
+                get.result = RentaTixActionResult.Error;
+            }
         }
 
         public void Delete(string filename)
         {
+            File.Delete(GetCloudPath(filename));
+            containerSnapshot = TakeSnapshot();
         }
 
         public bool Exists(string filename)
         {
-	        return false;
+	        return FileSystemIsAvailable && ExistsOrIsPending(filename);
         }
 
         private bool ExistsOrIsPending(string filename)
         {
-            return false;
+            return File.Exists(GetCloudPath(filename)) || File.Exists(GetCloudPath(GetPendingFilename(filename)));
         }
 
         private string GetPendingFilename(string filename)

@@ -82,9 +82,7 @@ namespace RentaTix
         public void Initialize(Async_Call container)
         {
             Log("Initializing iCloud Filesystem");
-            // Always reports Error as shown; AsyncInitialize, which would report Ok, is never
-            // started here.
-            container.result = RentaTixActionResult.Error;
+            StartCoroutine(AsyncInitialize(container));
         }
 
         private IEnumerable AsyncInitialize(Async_Call initialize)
