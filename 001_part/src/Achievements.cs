@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TordeRel;
-using TordeRel.NetworkTimeLibrary;
 
 /// <summary>
 /// Holds one inspector-assigned achievement per field. Demo builds use the separate _Demo fields,

@@ -29,6 +29,7 @@ public class GamersNetworkInstantiation :  SingletonMonoBehaviour<GamersNetworkI
 		{
 			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticated += _OnPlayerLoggedIn;
 			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerLoggedOut += _OnPlayerLoggedOut;
+			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticationFailed += _OnAuthenticationFailed;
 		}
 	}
 	
@@ -38,6 +39,7 @@ public class GamersNetworkInstantiation :  SingletonMonoBehaviour<GamersNetworkI
 		{
 			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticated -= _OnPlayerLoggedIn;
 			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerLoggedOut -= _OnPlayerLoggedOut;
+			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticationFailed -= _OnAuthenticationFailed;
 		}
 	}
 
