@@ -69,8 +69,8 @@ public class CheatGuiTests
 	public void ThePanelShowsSetsInvokesDrawsLogsAndCloses()
 	{
 		Host.Reset();
-		var target = Scene.Add<CheatTarget>(new GameObject("Player") { tag = "Cheatable" });
-		var cheatGui = Scene.Add<CheatGui>(new GameObject("CheatGui"), "{\"cheatableGameObjectTags\": [\"Cheatable\"]}");
+		var target = Inspector.Add<CheatTarget>(new GameObject("Player") { tag = "Cheatable" });
+		var cheatGui = Inspector.Add<CheatGui>(new GameObject("CheatGui"), "{\"cheatableGameObjectTags\": [\"Cheatable\"]}");
 		Debug.Log("hello from the game");
 
 		cheatGui.enabled = true;
@@ -104,12 +104,12 @@ public class CheatGuiTests
 	public void ScrollRefreshAndAlphaButtonsWork()
 	{
 		Host.Reset();
-		var cheatGui = Scene.Add<CheatGui>(new GameObject("CheatGui"), "{\"cheatableGameObjectTags\": [\"Cheatable\"]}");
+		var cheatGui = Inspector.Add<CheatGui>(new GameObject("CheatGui"), "{\"cheatableGameObjectTags\": [\"Cheatable\"]}");
 		cheatGui.enabled = true;
 		Host.Frame();
 		Assert.DoesNotContain(Host.controls, c => c.text == "+ CheatTarget");
 
-		Scene.Add<CheatTarget>(new GameObject("Player") { tag = "Cheatable" });
+		Inspector.Add<CheatTarget>(new GameObject("Player") { tag = "Cheatable" });
 		Assert.True(Host.Click("Refresh"));
 		Host.Frame();
 		Assert.Equal(11.5f, Host.controls.Single(c => c.text == "+ CheatTarget").rect.y);

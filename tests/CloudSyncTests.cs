@@ -32,7 +32,7 @@ public class CloudSyncTests
 		var go = new GameObject("Cloud");
 		go.AddComponent<Prime31ICloud>();
 		go.AddComponent<iCloudDialog>();
-		var handler = Scene.Add<iCloudFileSystemHandler>(go, "{\"masterFile\": \"save.dat\"}");
+		var handler = Inspector.Add<iCloudFileSystemHandler>(go, "{\"masterFile\": \"save.dat\"}");
 		handler.Initialize(new Async_Call());
 		return handler;
 	}

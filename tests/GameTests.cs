@@ -14,7 +14,7 @@ public class GameTests
 
 	static BridgeConstructorApplication StartApplication(bool demo)
 	{
-		return Scene.Add<BridgeConstructorApplication>(new GameObject("Application"), "{\"isDemoVersion\": " + (demo ? "true" : "false") + "}");
+		return Inspector.Add<BridgeConstructorApplication>(new GameObject("Application"), "{\"isDemoVersion\": " + (demo ? "true" : "false") + "}");
 	}
 
 	/// <summary>
@@ -57,8 +57,8 @@ public class GameTests
 	{
 		Host.Reset();
 		var application = StartApplication(true);
-		var achievements = Scene.Add<Achievements>(new GameObject("Achievements"));
-		var leaderboards = Scene.Add<Leaderboards>(new GameObject("Leaderboards"));
+		var achievements = Inspector.Add<Achievements>(new GameObject("Achievements"));
+		var leaderboards = Inspector.Add<Leaderboards>(new GameObject("Leaderboards"));
 
 		Assert.Same(achievements.BCP_LandTutoriaDoneWithCar_Demo, achievements.GetCarLandAchievement(0));
 		Assert.Null(achievements.GetTruckLandAchievement(1));
@@ -79,7 +79,7 @@ public class GameTests
 		Host.Reset();
 		StartApplication(false);
 		StartNetwork("{\"useDebugImplementation\": true}");
-		var leaderboards = Scene.Add<Leaderboards>(new GameObject("Leaderboards"));
+		var leaderboards = Inspector.Add<Leaderboards>(new GameObject("Leaderboards"));
 
 		leaderboards.GetOverallLeadeboard().Report(1234);
 		leaderboards.GetOverallLeadeboard().Report(1000);
@@ -120,8 +120,8 @@ public class GameTests
 		JsonUtility.FromJsonOverwrite("{\"useDebugImplementation\": true, \"products\": [{\"productID\": \"LevelPack\"}, {\"productID\": \"TestProduct\"}]}", store.AddComponent<BridgeConstructorInAppStore>());
 		store.AddComponent<DebugInAppStoreImplementation>();
 		store.SetActive(true);
-		Scene.Add<Cheat>(new GameObject("Cheat"), "{\"allowGui\": true}");
-		var cheatGui = Scene.Add<CheatGui>(new GameObject("CheatGui"));
+		Inspector.Add<Cheat>(new GameObject("Cheat"), "{\"allowGui\": true}");
+		var cheatGui = Inspector.Add<CheatGui>(new GameObject("CheatGui"));
 		new GameObject("StoreMenu").AddComponent<InAppStoreDebugMenu>();
 
 		Host.Frame();
@@ -138,7 +138,7 @@ public class GameTests
 			Host.controls.Where(c => c.text.Contains("PURCHASED")).Select(c => c.text));
 
 		Host.Reset();
-		var disabled = Scene.Add<BridgeConstructorInAppStore>(new GameObject("InAppStore"), "{\"disabled\": true}");
+		var disabled = Inspector.Add<BridgeConstructorInAppStore>(new GameObject("InAppStore"), "{\"disabled\": true}");
 		InAppStore.Initialize();
 		Assert.IsType<DisabledInAppStoreImplementation>(disabled._implementation);
 		Assert.False(disabled.IsAccessible());

@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// Scene building the engine's way, and the log as the engine raises it.
 /// </summary>
-static class Scene
+static class Inspector
 {
 	/// <summary>
 	/// Adds the component to an inactive object, sets its inspector values, then activates the

@@ -22,7 +22,7 @@ public class TimelineBinderTests
 	{
 		var go = new GameObject(name);
 		go.transform.parent = director.transform;
-		return Scene.Add<DynamicTimelineBinder>(go, json);
+		return Inspector.Add<DynamicTimelineBinder>(go, json);
 	}
 
 	Object BindingOf(TimelineAsset asset, int track)
@@ -58,7 +58,7 @@ public class TimelineBinderTests
 			go.SetActive(false);
 			var empty = go.AddComponent<DynamicTimelineBinder>();
 			JsonUtility.FromJsonOverwrite("{\"trackName\": \"Hero\", \"bindMode\": \"Empty\", \"destinationTimeline\": \"TimelineAsset\"}", empty);
-			Scene.SetReference(empty, "targetTimelineAsset", timeline);
+			Inspector.SetReference(empty, "targetTimelineAsset", timeline);
 			go.SetActive(true);
 
 			Assert.Contains("Error: Empty Track with Name \"Hero\" not found!", log.messages);
@@ -73,7 +73,7 @@ public class TimelineBinderTests
 		Host.Frame();
 		Assert.Null(BindingOf(timeline, 0));
 
-		var proxy = Scene.Add<DynamicTimelineBinder>(new GameObject("Proxy"), "{\"trackName\": \"Hero\", \"bindMode\": \"Proxy\"}");
+		var proxy = Inspector.Add<DynamicTimelineBinder>(new GameObject("Proxy"), "{\"trackName\": \"Hero\", \"bindMode\": \"Proxy\"}");
 
 		Assert.Same(proxy.gameObject, BindingOf(timeline, 0));
 	}
