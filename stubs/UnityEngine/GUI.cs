@@ -135,9 +135,7 @@ namespace UnityEngine
 			}
 			Rect onScreen = new Rect(rect.x + offset.x, rect.y + offset.y, rect.width, rect.height);
 			Host.drawing.Add(new Host.Control { kind = kind, rect = onScreen, text = text });
-			if (!enabled || point == null || !onScreen.Contains(point.Value) || (clip != null && !clip.Value.Contains(point.Value)))
-				return false;
-			return true;
+			return enabled && point != null && onScreen.Contains(point.Value) && (clip == null || clip.Value.Contains(point.Value));
 		}
 
 		static bool Clicked(string kind, Rect rect, string text)
