@@ -215,19 +215,20 @@ namespace UnityEngine
 			GUI.enabled = true;
 		}
 
+		/// <summary>
+		/// Runs the continuations posted before this frame's turn; those they post wait for the
+		/// next frame.
+		/// </summary>
 		static void Pump()
 		{
-			while (true)
+			(SendOrPostCallback callback, object state)[] items;
+			lock (context.posted)
 			{
-				(SendOrPostCallback callback, object state) item;
-				lock (context.posted)
-				{
-					if (context.posted.Count == 0)
-						return;
-					item = context.posted.Dequeue();
-				}
-				item.callback(item.state);
+				items = context.posted.ToArray();
+				context.posted.Clear();
 			}
+			foreach (var item in items)
+				item.callback(item.state);
 		}
 
 		/// <summary>
