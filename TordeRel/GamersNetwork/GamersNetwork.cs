@@ -142,8 +142,7 @@ namespace TordeRel.GamersNetwork
 		{
 			if (!DoesInstanceExist())
 				return;
-			foreach (var implementation in Instance._implementations)
-				implementation.Logout();
+			_ForEachImplementation(x => x.Logout());
 			if (Instance.OnPlayerLoggedOut != null)
 				Instance.OnPlayerLoggedOut();
 		}
@@ -166,26 +165,28 @@ namespace TordeRel.GamersNetwork
 
 		public static void ReportAchievement(string achievementID, float percent)
 		{
-			if (DoesInstanceExist())
-				Instance._implementations.ForEach(x => x.ReportAchievement(achievementID, percent));
+			_ForEachImplementation(x => x.ReportAchievement(achievementID, percent));
 		}
 
 		public static void ReportLeaderboardScore(string leaderboardID, long score)
 		{
-			if (DoesInstanceExist())
-				Instance._implementations.ForEach(x => x.ReportLeaderboardScore(leaderboardID, score));
+			_ForEachImplementation(x => x.ReportLeaderboardScore(leaderboardID, score));
 		}
 
 		public static void ShowAchievements()
 		{
-			if (DoesInstanceExist())
-				Instance._implementations.ForEach(x => x.ShowAchievements());
+			_ForEachImplementation(x => x.ShowAchievements());
 		}
 
 		public static void ShowLeaderboard(string leaderboardID)
 		{
+			_ForEachImplementation(x => x.ShowLeaderboard(leaderboardID));
+		}
+
+		private static void _ForEachImplementation(Action<IGamersNetworkImplementation> action)
+		{
 			if (DoesInstanceExist())
-				Instance._implementations.ForEach(x => x.ShowLeaderboard(leaderboardID));
+				Instance._implementations.ForEach(action);
 		}
 	}
 

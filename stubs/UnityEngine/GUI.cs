@@ -41,6 +41,8 @@ namespace UnityEngine
 	{
 		public Color textColor;
 		public Texture2D background;
+
+		internal GUIStyleState Copy() { return (GUIStyleState) MemberwiseClone(); }
 	}
 
 	public class GUIStyle
@@ -62,10 +64,10 @@ namespace UnityEngine
 			alignment = other.alignment;
 			wordWrap = other.wordWrap;
 			clipping = other.clipping;
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-			active = new GUIStyleState { textColor = other.active.textColor, background = other.active.background };
-			onNormal = new GUIStyleState { textColor = other.onNormal.textColor, background = other.onNormal.background };
-			onActive = new GUIStyleState { textColor = other.onActive.textColor, background = other.onActive.background };
+			normal = other.normal.Copy();
+			active = other.active.Copy();
+			onNormal = other.onNormal.Copy();
+			onActive = other.onActive.Copy();
 		}
 
 		float LineHeight { get { return (fontSize == 0 ? 13 : fontSize) * 1.25f; } }
