@@ -88,6 +88,37 @@ public class CloudSyncTests
 		Assert.DoesNotContain(Host.controls, c => c.text == "Keep the cloud save");
 	}
 
+	static RentaTixActionResult Call(Action<Async_Call> call)
+	{
+		var container = new Async_Call();
+		call(container);
+		return container.result;
+	}
+
+	[Fact]
+	public void EachFileCallAnswersAndTheContainerIsLeftAloneWhileTheCloudIsAway()
+	{
+		string cloud = NewFolder();
+		iCloudContainer.path = cloud;
+		string folder = NewFolder();
+		var device = StartDevice(folder);
+		Host.RunUntil(() => device.IsInitialized());
+		Write(device, "saved");
+
+		Assert.Equal(RentaTixActionResult.Ok, Write(device, "saved"));
+		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.Delete("missing.dat", c)));
+		Directory.CreateDirectory(Path.Combine(folder, "levels"));
+		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.DirectoryDelete("levels", c)));
+
+		Directory.CreateDirectory(Path.Combine(folder, "levels"));
+		File.WriteAllBytes(Path.Combine(folder, "levels", "a.dat"), Bytes("local only"));
+		iCloudContainer.path = null;
+		Host.Frame();
+		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.DirectoryDelete("levels", c)));
+		Assert.False(Directory.Exists(Path.Combine(folder, "levels")));
+		Assert.True(File.Exists(Path.Combine(cloud, "save.dat")));
+	}
+
 	[Fact]
 	public void TailsRoundTripAndAFileWithoutOneIsContentOnly()
 	{

@@ -95,6 +95,8 @@ namespace RentaTix
         /// </summary>
         public void WriteAllBytes(string filename, byte[] bytes)
         {
+            if (!FileSystemIsAvailable)
+                return;
             var path = GetCloudPath(filename);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllBytes(path, bytes);
@@ -124,6 +126,8 @@ namespace RentaTix
 
         public void Delete(string filename)
         {
+            if (!FileSystemIsAvailable || !File.Exists(GetCloudPath(filename)))
+                return;
             File.Delete(GetCloudPath(filename));
             containerSnapshot = TakeSnapshot();
         }

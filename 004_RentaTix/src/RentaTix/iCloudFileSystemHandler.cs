@@ -346,10 +346,11 @@ namespace RentaTix
 
             var checksum = Adler32.ComputeChecksum(content);
             // Skips writing when content matches the last save by Adler-32; a first save whose
-            // checksum is 0 is skipped too. container.result is left unchanged here.
+            // checksum is 0 is skipped too.
             if (previousContentChecksum == checksum)
             {
                 Log("File has not changed.");
+                container.result = RentaTixActionResult.Ok;
                 return;
             }
 
@@ -409,7 +410,7 @@ namespace RentaTix
             }
 
             var absolutePath = UserSpecificPath + fileName;
-            // Missing file returns without setting container.result.
+            container.result = RentaTixActionResult.Ok;
             if (!File.Exists(absolutePath))
                 return;
 
@@ -420,7 +421,6 @@ namespace RentaTix
             var relativePath = GetRelativePath(absolutePath);
             Debug.Log("Cloud: Deleting " + relativePath.Quoted() + " " + DateTime.Now);
             prime31ICloud.Delete(relativePath);
-            container.result = RentaTixActionResult.Ok;
         }
 
         public void Exists(string fileName, Async_Call container)
@@ -493,6 +493,7 @@ namespace RentaTix
             }
 
             Directory.Delete(UserSpecificPath + path, true);
+            container.result = RentaTixActionResult.Ok;
         }
 
         private void OnFileSystemChanged()
