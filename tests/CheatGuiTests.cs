@@ -22,6 +22,18 @@ public class CheatTarget : MonoBehaviour
 		return speed == Speed.Fast ? points * 2 : points;
 	}
 
+	[CheatGuiInvokable]
+	public string Rank(int level)
+	{
+		return level > 0 ? "Pro" : null;
+	}
+
+	[CheatGuiInvokable]
+	public void Fail()
+	{
+		throw new InvalidOperationException("cheat failed");
+	}
+
 	[CheatGuiCustomContent]
 	Cursor DrawCustom(Cursor cursor, bool draw)
 	{
@@ -94,6 +106,17 @@ public class CheatGuiTests
 		Assert.Equal("Fast", After("speed[Speed]", "Label").text);
 		Assert.Equal("10", After("Returned(System.Int32): ", "Label").text);
 
+		TypeInto(After("level[int]", "TextField"), "1");
+		Assert.True(Host.Click("Rank"));
+		Host.Frame();
+		Assert.Equal("Pro", After("Returned(System.String): ", "Label").text);
+		TypeInto(After("level[int]", "TextField"), "0");
+		Assert.True(Host.Click("Rank"));
+		Host.Frame();
+		Assert.Equal("", After("Returns: System.String", "Label").text);
+
+		Assert.True(Host.Click("Fail"));
+		Host.Frame();
 		Assert.True(Host.Click("x"));
 		Assert.False(cheatGui.enabled);
 		Host.Frame();

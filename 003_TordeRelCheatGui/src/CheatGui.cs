@@ -840,7 +840,7 @@ namespace TordeRel.CheatGui
 				var returnValue = method.methodInfo.Invoke(component.component, method.Arguments);
 				if (method.returnType != typeof(void))
 				{
-					method.returnValueOfLastCall = StringObjectConverter.ConvertObject(returnValue);
+					method.returnValueOfLastCall = returnValue != null ? StringObjectConverter.ConvertObject(returnValue) : "";
 				}
 			}
 

@@ -196,5 +196,14 @@ namespace UnityEngine
 		{
 			scrollViews.Pop();
 		}
+
+		/// <summary>
+		/// Each OnGUI call starts with a fresh state, whatever the last one left unfinished.
+		/// </summary>
+		internal static void BeginPass()
+		{
+			scrollViews.Clear();
+			enabled = true;
+		}
 	}
 }

@@ -209,10 +209,12 @@ namespace UnityEngine
 			drawing = new List<Control>();
 			foreach (MonoBehaviour b in Live())
 				if (b.isActiveAndEnabled)
+				{
+					GUI.BeginPass();
 					Send(b, "OnGUI");
+				}
 			controls = drawing;
 			clickAt = typeAt = null;
-			GUI.enabled = true;
 		}
 
 		/// <summary>
