@@ -140,8 +140,12 @@ public class GameTests
 		Host.Reset();
 		var disabled = Inspector.Add<BridgeConstructorInAppStore>(new GameObject("InAppStore"), "{\"disabled\": true}");
 		InAppStore.Initialize();
-		Assert.IsType<DisabledInAppStoreImplementation>(disabled._implementation);
 		Assert.False(disabled.IsAccessible());
+		using (var log = new LogCapture())
+		{
+			InAppStore.Purchase("LevelPack");
+			Assert.Contains("Warning: InAppStore: not accessible, cannot purchase LevelPack", log.messages);
+		}
 	}
 
 	[Fact]

@@ -22,7 +22,6 @@ namespace TordeRel.GamersNetwork
 
 	public class Achievement
 	{
-		public string id;
 		public float percent;
 	}
 

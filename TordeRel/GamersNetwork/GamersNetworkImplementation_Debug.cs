@@ -29,7 +29,7 @@ namespace TordeRel.GamersNetwork
 		{
 			if (!achievementIDs.Contains(achievementID))
 				return null;
-			return new Achievement { id = achievementID, percent = PlayerPrefs.GetFloat("DebugAchievement_" + achievementID) };
+			return new Achievement { percent = PlayerPrefs.GetFloat("DebugAchievement_" + achievementID) };
 		}
 
 		public void ReportAchievement(string achievementID, float percent)

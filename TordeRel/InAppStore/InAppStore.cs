@@ -33,7 +33,7 @@ namespace TordeRel.InAppStore
 		public bool disabled;
 		public InAppStoreProduct[] products;
 
-		public IInAppStoreImplementation _implementation;
+		protected IInAppStoreImplementation _implementation;
 
 		protected abstract void _CreateImplementation();
 

@@ -7,8 +7,6 @@ public static class AudioController
 	static bool musicEnabled = true;
 	static string playingMusic;
 
-	public static float globalVolume { get; private set; } = 1f;
-
 	public static void EnableMusic(bool enable)
 	{
 		musicEnabled = enable;
@@ -18,7 +16,7 @@ public static class AudioController
 
 	public static bool IsMusicEnabled() { return musicEnabled; }
 
-	public static void SetGlobalVolume(float volume) { globalVolume = volume; }
+	public static void SetGlobalVolume(float volume) { }
 
 	public static void PlayMusic(string audioID)
 	{

@@ -1,6 +1,8 @@
-// Stand-ins for outside services that these machines cannot reach: the analytics service prints
-// its events, the push service keeps its settings, the ad service is never initialized and shows
-// nothing, and the gesture recognizer's gesture type is a plain class.
+// Stand-ins for outside services that these machines cannot reach: the analytics service (Flurry)
+// prints its events, the push service (Pushwoosh) keeps its settings, the ad service (AdProvider)
+// is never initialized and shows nothing, the gesture recognizer's gesture type
+// (PointCloudGesture) is a plain class, and the iCloud plug-in's container (iCloudContainer) is a
+// folder on this machine.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,7 +28,6 @@ public static class Pushwoosh
 /// </summary>
 public class PointCloudGesture
 {
-	public string name;
 }
 
 namespace TordeRel.AdProvider

@@ -21,10 +21,7 @@ namespace UnityEngine
 		public static Vector2 zero { get { return new Vector2(0, 0); } }
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-
-		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y); }
 	}
@@ -37,15 +34,11 @@ namespace UnityEngine
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
-
 		public static float Distance(Vector3 a, Vector3 b)
 		{
 			float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z;
 			return (float) System.Math.Sqrt(dx * dx + dy * dy + dz * dz);
 		}
-
-		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
 		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
 	}

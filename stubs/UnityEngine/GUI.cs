@@ -8,18 +8,9 @@ namespace UnityEngine
 {
 	public class Texture2D : Object
 	{
-		Color[] pixels;
+		public Texture2D(int width, int height) { }
 
-		public Texture2D(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-		}
-
-		public int width { get; }
-		public int height { get; }
-
-		public void SetPixels(Color[] colors) { pixels = (Color[]) colors.Clone(); }
+		public void SetPixels(Color[] colors) { }
 
 		public void Apply() { }
 	}

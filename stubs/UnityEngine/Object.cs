@@ -258,13 +258,9 @@ namespace UnityEngine
 
 		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
 
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-
 		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-
-		public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
 
 		public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 
