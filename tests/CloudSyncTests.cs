@@ -39,9 +39,14 @@ public class CloudSyncTests
 
 	static RentaTixActionResult Write(iCloudFileSystemHandler handler, string text)
 	{
-		var call = new Async_Call();
-		handler.WriteAllBytes("save.dat", Bytes(text), call);
-		return call.result;
+		return Call(c => handler.WriteAllBytes("save.dat", Bytes(text), c));
+	}
+
+	static RentaTixActionResult Call(Action<Async_Call> call)
+	{
+		var container = new Async_Call();
+		call(container);
+		return container.result;
 	}
 
 	[Fact]
@@ -86,13 +91,6 @@ public class CloudSyncTests
 
 		Assert.Equal("newer", Content(Path.Combine(cloud, "save.dat")));
 		Assert.DoesNotContain(Host.controls, c => c.text == "Keep the cloud save");
-	}
-
-	static RentaTixActionResult Call(Action<Async_Call> call)
-	{
-		var container = new Async_Call();
-		call(container);
-		return container.result;
 	}
 
 	[Fact]

@@ -109,7 +109,7 @@ namespace RentaTix
         public IEnumerator ReadAllBytes(string filename, Async_Get get)
         {
             var path = GetCloudPath(filename);
-            while (!File.Exists(path) && File.Exists(GetCloudPath(GetPendingFilename(filename))))
+            while (!File.Exists(path) && ExistsOrIsPending(filename))
             {
                 yield return null;
             }
@@ -126,7 +126,7 @@ namespace RentaTix
 
         public void Delete(string filename)
         {
-            if (!FileSystemIsAvailable || !File.Exists(GetCloudPath(filename)))
+            if (!Exists(filename))
                 return;
             File.Delete(GetCloudPath(filename));
             containerSnapshot = TakeSnapshot();
