@@ -207,7 +207,7 @@ public class CheatGuiTests
 	}
 
 	[Fact]
-	public void TheFinderListsAnObjectOnceItIsActiveAndKeepsTheUncheatableCached()
+	public void TheFinderFollowsTheActivityOfItsObjectsAndDropsDestroyedOnes()
 	{
 		Host.Reset();
 		var sleeping = new GameObject("Sleeping") { tag = "Cheatable" };
@@ -222,5 +222,16 @@ public class CheatGuiTests
 		plain.AddComponent<CheatTarget>();
 
 		Assert.Equal(new[] { sleeping }, finder.GetCheatableGameObjects().Select(x => x.gameObject));
+
+		var filtered = new GameObject("Filtered") { tag = "Cheatable" };
+		filtered.AddComponent<FilteredDerived>();
+		Func<string[]> methods = () => finder.GetCheatableGameObjects().Where(x => x.gameObject == filtered)
+			.SelectMany(x => x.cheatableComponents).SelectMany(x => x.methods).Select(x => x.methodInfo.Name).ToArray();
+		Assert.Equal(new[] { "OnlyWhenActive" }, methods());
+		filtered.SetActive(false);
+		Assert.Empty(methods());
+
+		UnityEngine.Object.Destroy(sleeping);
+		Assert.Equal(new[] { filtered }, finder.GetCheatableGameObjects().Select(x => x.gameObject));
 	}
 }

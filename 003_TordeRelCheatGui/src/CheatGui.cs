@@ -136,6 +136,7 @@ namespace TordeRel.CheatGui
 		{
 			base.OnDestroy();
 			SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
+			LogHook.OnUnityLog -= SniffUnityDebugLog;
 		}
 
 		void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
@@ -277,6 +278,14 @@ namespace TordeRel.CheatGui
 				var xExpectedResult = (xFactor - 1) / 4 + 1;
 				 
 				fixedAlpha = 1.0f / xExpectedResult;
+			}
+
+			// The textures of the previous styling are released before new ones are made.
+			if (_background != null)
+			{
+				Destroy(_background.normal.background);
+				Destroy(_componentBackground.normal.background);
+				Destroy(methodNameStyle.normal.background);
 			}
 
 			labelStyle = new GUIStyle(GUI.skin.GetStyle("Label"));
@@ -432,9 +441,10 @@ namespace TordeRel.CheatGui
 
 		Vector2 GetLogSize()
 		{
-			Vector2 result = Vector2.zero;
+			// The header is counted as DrawLog allocates it; the lines only while the log is shown.
+			Vector2 result = new Vector2(0, _componentBackground.CalcHeight(GUIContent.none, 1));
 
-			for (int i = 0; i < _log.Count; i++)
+			for (int i = 0; showLog && i < _log.Count; i++)
 			{
 				CachedLogEntry entry = _log[i];
 
@@ -1017,8 +1027,8 @@ namespace TordeRel.CheatGui
 
 		static Texture2D _CreateMonoColorTexture(Color color)
 		{
-			// Each call creates a new 1x1 texture, so every restyle, including toggling α, makes
-			// new textures.
+			// Each call creates a new 1x1 texture; UpdateStyling releases those of the restyle
+			// before.
 			var overlayColors = new[] { color };
 
 			var overlayTexture = new Texture2D(1, 1);

@@ -109,10 +109,19 @@ namespace TordeRel.CheatGui {
 
 
         /// <summary>
-        /// Rescans tags on each call. Cached entries are never removed, so objects that are
-        /// destroyed or untagged stay in the result.
+        /// Rechecks the cached objects and rescans tags on each call. Destroyed objects are
+        /// dropped; untagged ones stay in the result.
         /// </summary>
         public List<CheatableGameObject> GetCheatableGameObjects() {
+            // The tag search misses a cached object that went inactive, so the cache is rechecked
+            // on its own.
+            foreach (GameObject gameObject in new List<GameObject>(_cheatableGameObjects.Keys)) {
+                if (gameObject == null)
+                    _cheatableGameObjects.Remove(gameObject);
+                else
+                    _UpdateCheatableGameObject(gameObject);
+            }
+            _certainlyUnCheatableGameObjects.RemoveWhere(x => x == null);
             _AddCheatableGameObjectsWithTags();
             var result = new List<CheatableGameObject>(EXPECTED_COLLECTIONSIZE);
             foreach (KeyValuePair<GameObject, CheatableGameObjectSnapShot> cheatableGameObjectKeyValue in _cheatableGameObjects) {
