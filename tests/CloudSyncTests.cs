@@ -91,6 +91,8 @@ public class CloudSyncTests
 
 		Assert.Equal("newer", Content(Path.Combine(cloud, "save.dat")));
 		Assert.DoesNotContain(Host.controls, c => c.text == "Keep the cloud save");
+		Write(device, "saved");
+		Assert.Equal("saved", Content(Path.Combine(folder, "save.dat")));
 	}
 
 	[Fact]
@@ -104,6 +106,17 @@ public class CloudSyncTests
 		Write(device, "saved");
 
 		Assert.Equal(RentaTixActionResult.Ok, Write(device, "saved"));
+		var read = new Async_Get();
+		device.ReadAllBytes("save.dat", read);
+		Assert.Equal(Bytes("saved"), read.bytes);
+		var missing = new Async_Get();
+		device.ReadAllBytes("missing.dat", missing);
+		Assert.Equal(RentaTixActionResult.Error, missing.result);
+		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.WriteAllBytes("copy.dat", Bytes("saved"), c)));
+		Assert.True(File.Exists(Path.Combine(folder, "copy.dat")));
+		Call(c => device.Delete("copy.dat", c));
+		Call(c => device.WriteAllBytes("copy.dat", Bytes("saved"), c));
+		Assert.True(File.Exists(Path.Combine(folder, "copy.dat")));
 		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.Delete("missing.dat", c)));
 		Directory.CreateDirectory(Path.Combine(folder, "levels"));
 		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.DirectoryDelete("levels", c)));
@@ -115,6 +128,29 @@ public class CloudSyncTests
 		Assert.Equal(RentaTixActionResult.Ok, Call(c => device.DirectoryDelete("levels", c)));
 		Assert.False(Directory.Exists(Path.Combine(folder, "levels")));
 		Assert.True(File.Exists(Path.Combine(cloud, "save.dat")));
+
+		device.masterFile = "";
+		device.StartSyncronization(TordeRel.Coroutines.CustomCoroutines.SyncMode.StartNowSkipIfAlreadyRunning);
+		Host.Frame();
+		Assert.Equal(RentaTixActionResult.Ok, Write(device, "after a sync"));
+	}
+
+	[Fact]
+	public void ACloudSaveThatAppearsAfterStartIsTakenWhenNoLocalCopyExists()
+	{
+		iCloudContainer.path = null;
+		string folder = NewFolder();
+		var device = StartDevice(folder);
+		Host.RunUntil(() => device.IsInitialized());
+		string cloud = NewFolder();
+		var saved = new ContentWithTail { content = Bytes("from the cloud") };
+		saved.SetLocalTail();
+		File.WriteAllBytes(Path.Combine(cloud, "save.dat"), saved.contentWithTail);
+
+		iCloudContainer.path = cloud;
+		Host.Frames(3);
+
+		Assert.Equal("from the cloud", Content(Path.Combine(folder, "save.dat")));
 	}
 
 	[Fact]

@@ -40,16 +40,24 @@ namespace RentaTix
         public void WriteAllBytes(string fileName, byte[] bytes, Async_Call container)
         {
             fileName = RootPath(fileName);
-            // The parent folder is created whatever ensureDirectoryExists was, and exceptions from
-            // this write are not caught here.
-            string directory = Path.GetDirectoryName(fileName);
-            if (!Directory.Exists(directory))
+            // The parent folder is created whatever ensureDirectoryExists was; a failed write
+            // reports Error.
+            try
             {
-                Directory.CreateDirectory(directory);
+                string directory = Path.GetDirectoryName(fileName);
+                if (!Directory.Exists(directory))
+                {
+                    Directory.CreateDirectory(directory);
+                }
+                // fileName is already rooted, so this second RootPath returns it unchanged.
+                File.WriteAllBytes(RootPath(fileName), bytes);
+                container.result = RentaTixActionResult.Ok;
             }
-            // fileName is already rooted, so this second RootPath returns it unchanged.
-            File.WriteAllBytes(RootPath(fileName), bytes);
-            container.result = RentaTixActionResult.Ok;
+            catch (Exception ex)
+            {
+                Debug.LogErrorFormat("[MonoFileSystemHandler]: {0}", ex);
+                container.result = RentaTixActionResult.Error;
+            }
         }
 
         public void ReadAllBytes(string fileName, Async_Get container)
@@ -69,8 +77,16 @@ namespace RentaTix
         public void Delete(string fileName, Async_Call container)
         {
             // File.Delete does not throw for a missing file, so an absent path still reports Ok.
-            File.Delete(RootPath(fileName));
-            container.result = RentaTixActionResult.Ok;
+            try
+            {
+                File.Delete(RootPath(fileName));
+                container.result = RentaTixActionResult.Ok;
+            }
+            catch (Exception ex)
+            {
+                Debug.LogErrorFormat("[MonoFileSystemHandler]: {0}", ex);
+                container.result = RentaTixActionResult.Error;
+            }
         }
 
         /// <summary>
@@ -108,8 +124,16 @@ namespace RentaTix
         {
             path = RootPath(path);
             // Recursive, so everything under the folder is removed too.
-            Directory.Delete(path, true);
-            container.result = RentaTixActionResult.Ok;
+            try
+            {
+                Directory.Delete(path, true);
+                container.result = RentaTixActionResult.Ok;
+            }
+            catch (Exception ex)
+            {
+                Debug.LogErrorFormat("[MonoFileSystemHandler]: {0}", ex);
+                container.result = RentaTixActionResult.Error;
+            }
         }
     }
 }

@@ -59,6 +59,7 @@ namespace RentaTix
             if (FileSystemIsAvailable != wasFileSystemAvailable)
             {
                 wasFileSystemAvailable = FileSystemIsAvailable;
+                icloudContainerPath = iCloudContainer.path;
                 containerSnapshot = TakeSnapshot();
                 if (FileSystemAvailabilityChanged != null)
                     FileSystemAvailabilityChanged(wasFileSystemAvailable);

@@ -73,7 +73,7 @@ namespace RentaTix
 
         private static string _persistentDataPath;
 
-        private uint previousContentChecksum;
+        private Dictionary<string, uint> previousContentChecksums = new Dictionary<string, uint>();
 
         public string masterFile;
 
@@ -117,11 +117,11 @@ namespace RentaTix
         protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
         {
             systemState = SystemState.Syncing;
-            // Every exit, including this one, leaves the state set to Ready only through the
-            // finally below, which this early break skips because it sits before the try.
+            // Every exit leaves the state set to Ready: this one, before the try, sets it itself.
             if (string.IsNullOrEmpty(masterFile))
             {
                 LogError("No master file defined");
+                systemState = SystemState.Ready;
                 yield break;
             }
 
@@ -279,8 +279,12 @@ namespace RentaTix
         {
             try
             {
-                // Throws if the local file is missing; the finally still returns the state to
-                // Ready.
+                // No local copy yet: the sync takes the cloud copy, as at start.
+                if (!File.Exists(UserSpecificPath + masterFile))
+                {
+                    yield return Sync(CustomCoroutines.SyncMode.Incremental);
+                    yield break;
+                }
                 var localFileBytes = File.ReadAllBytes(UserSpecificPath + masterFile);
                 var localFile = ContentWithTail.GetContentWithTailOrWithout(localFileBytes);
                 LogFile("Local", localFile);
@@ -345,9 +349,9 @@ namespace RentaTix
             }
 
             var checksum = Adler32.ComputeChecksum(content);
-            // Skips writing when content matches the last save by Adler-32; a first save whose
-            // checksum is 0 is skipped too.
-            if (previousContentChecksum == checksum)
+            // Skips writing when content matches this file's last save by Adler-32.
+            uint previousContentChecksum;
+            if (previousContentChecksums.TryGetValue(fileName, out previousContentChecksum) && previousContentChecksum == checksum)
             {
                 Log("File has not changed.");
                 container.result = RentaTixActionResult.Ok;
@@ -372,7 +376,7 @@ namespace RentaTix
                 CloudHistory.UpdateChecksum(fileName, contentWithTail.tail);
             }
             WriteToLocal(fileName, contentWithTailBytes);
-            previousContentChecksum = checksum;
+            previousContentChecksums[fileName] = checksum;
             container.result = RentaTixActionResult.Ok;
         }
 
@@ -383,6 +387,7 @@ namespace RentaTix
 
         private void WriteToCloudAndLocal(string filename, byte[] contentWithTail)
         {
+            previousContentChecksums.Remove(filename);
             prime31ICloud.WriteAllBytes(filename, contentWithTail);
             WriteToLocal(filename, contentWithTail);
         }
@@ -396,7 +401,13 @@ namespace RentaTix
                 return;
             }
 
-            container.bytes = File.ReadAllBytes(UserSpecificPath + fileName);
+            if (!File.Exists(UserSpecificPath + fileName))
+            {
+                container.result = RentaTixActionResult.Error;
+                return;
+            }
+            // The tail that WriteAllBytes appended is not part of the caller's data.
+            container.bytes = ContentWithTail.GetContentWithTailOrWithout(File.ReadAllBytes(UserSpecificPath + fileName)).content;
             container.result = RentaTixActionResult.Ok;
         }
 
@@ -415,6 +426,7 @@ namespace RentaTix
                 return;
 
             File.Delete(absolutePath);
+            previousContentChecksums.Remove(fileName);
             if (!prime31ICloud.FileSystemIsAvailable)
                 return;
 
@@ -484,10 +496,13 @@ namespace RentaTix
             }
 
             // Cloud copies are removed file by file before the local tree is deleted, as their
-            // names come from listing it.
+            // names come from listing it; while the cloud is unavailable it is left alone.
             foreach (var file in Directory.GetFiles(UserSpecificPath + path, "*", System.IO.SearchOption.AllDirectories))
             {
                 var relativePath = GetRelativePath(file);
+                previousContentChecksums.Remove(relativePath);
+                if (!prime31ICloud.FileSystemIsAvailable)
+                    continue;
                 Debug.Log("Cloud: Deleting " + relativePath.Quoted() + " " + DateTime.Now);
                 prime31ICloud.Delete(relativePath);
             }
