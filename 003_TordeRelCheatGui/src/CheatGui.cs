@@ -211,8 +211,8 @@ namespace TordeRel.CheatGui
 			float buttonWidth = OptionsButtonWidth();
 			// Option buttons scale with the screen. Example: at height 1000, each is 100 high, the
 			// stride is 102, and the ↑ button sits at 40 + 204 + 20 = 264.
-			float buttonHeightOffset = (Screen.height * 0.1f);
-			float buttonHeight = buttonHeightOffset + 2;
+			float buttonHeight = (Screen.height * 0.1f);
+			float buttonHeightOffset = buttonHeight + 2;
 
 			// Disabling the component hides the panel. OnDisable drops the component list, and
 			// OnEnable finds the components again.
@@ -221,16 +221,16 @@ namespace TordeRel.CheatGui
 
 			// The multipliers 2, 3 and 5 leave gaps between button groups. The α toggle sits near
 			// the top of the column.
-			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (2 * buttonHeight) + 20, buttonWidth, buttonHeightOffset), "↑", buttonStyle))
+			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (2 * buttonHeightOffset) + 20, buttonWidth, buttonHeight), "↑", buttonStyle))
 				ScrollToTop();
 
-			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (3 * buttonHeight) + 20, buttonWidth, buttonHeightOffset), "↓", buttonStyle))
+			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (3 * buttonHeightOffset) + 20, buttonWidth, buttonHeight), "↓", buttonStyle))
 				ScrollToBottom();
 
-			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (5 * buttonHeight) + 20, buttonWidth, buttonHeightOffset), "Refresh", buttonStyle))
+			if (GUI.Button(new Rect(Screen.width - buttonWidth, 40 + (5 * buttonHeightOffset) + 20, buttonWidth, buttonHeight), "Refresh", buttonStyle))
 				FindCheatableComponents();
 
-			DrawAlphaButtons(buttonWidth, buttonHeightOffset, buttonHeight);
+			DrawAlphaButtons(buttonWidth, buttonHeight, buttonHeightOffset);
 		}
 
 		private static float GetXFactor()
@@ -378,12 +378,12 @@ namespace TordeRel.CheatGui
 		{
 			GUI.depth = 0;
 
-			Vector2 content = GetContentSize();
+			Vector2 contentSize = GetContentSize();
 			Rect outer = new Rect(0, 0, GetComponentsWidth(), Screen.height);
 			// The scroll extent comes from the Get*Height pass, not from drawing. Each Get* method
 			// must add exactly the spacing its Draw* counterpart allocates, or the content gets
 			// cut off or leaves empty space at the end.
-			Rect inner = new Rect(0, 0, Mathf.Max(GetComponentsWidth(), content.x), content.y);
+			Rect inner = new Rect(0, 0, Mathf.Max(GetComponentsWidth(), contentSize.x), contentSize.y);
 
 			// Scroll View containing all cheatable components
 
@@ -617,18 +617,18 @@ namespace TordeRel.CheatGui
 			var valueString = " = " + (StringObjectConverter.ConvertObject(field.returnValueOfLastCall));
 
 			{
-				var methodName = field.field.Name;
+				var memberName = field.field.Name;
 				// The widest member name in the component sets the name column width for all its
 				// fields and properties.
-				var methodNameWidth = (int) Math.Ceiling(propertyHeaderStyle.CalcSize(new GUIContent(methodName)).x);
-				if (component.cachedMaxPropertyWidth < methodNameWidth)
-					component.cachedMaxPropertyWidth = methodNameWidth;
+				var memberNameWidth = (int) Math.Ceiling(propertyHeaderStyle.CalcSize(new GUIContent(memberName)).x);
+				if (component.cachedMaxPropertyWidth < memberNameWidth)
+					component.cachedMaxPropertyWidth = memberNameWidth;
 			}
 
 			// Height grows per line: newlines + 1 lines of (lineHeight - 3). Example: at scale 1,
 			// a value with two newlines takes 3 * 17 = 51.
-			int additionalLines = valueString.Count(c => c == '\n') + 1;
-			return (lineHeight - 3) * additionalLines;
+			int lineCount = valueString.Count(c => c == '\n') + 1;
+			return (lineHeight - 3) * lineCount;
 		}
 
 		float GetPropertyHeight(CheatableComponent component, DisplayableProperty property)
@@ -638,14 +638,14 @@ namespace TordeRel.CheatGui
 			var valueString = " = " + (StringObjectConverter.ConvertObject(property.returnValueOfLastCall));
 
 			{
-				var methodName = property.property.Name;
-				var methodNameWidth = (int)Math.Ceiling(propertyHeaderStyle.CalcSize(new GUIContent(methodName)).x);
-				if (component.cachedMaxPropertyWidth < methodNameWidth)
-					component.cachedMaxPropertyWidth = methodNameWidth;
+				var memberName = property.property.Name;
+				var memberNameWidth = (int)Math.Ceiling(propertyHeaderStyle.CalcSize(new GUIContent(memberName)).x);
+				if (component.cachedMaxPropertyWidth < memberNameWidth)
+					component.cachedMaxPropertyWidth = memberNameWidth;
 			}
 
-			int additionalLines = valueString.Count(c => c == '\n') + 1;
-			return (lineHeight - 3) * additionalLines;
+			int lineCount = valueString.Count(c => c == '\n') + 1;
+			return (lineHeight - 3) * lineCount;
 		}
 
 		Cursor DrawField(Cursor cursor, CheatableComponent component, DisplayableField field)
@@ -657,15 +657,15 @@ namespace TordeRel.CheatGui
 			bool isWritable = field.attribute.isWritable;
 
 			var valueString = field.returnValueOfLastCall;
-			var methodName = field.field.Name;
+			var memberName = field.field.Name;
 
-			var additionalLines = valueString.Count(c => c == '\n') + 1;
-			Rect rect = cursor.Allocate((lineHeight - 3) * additionalLines);
+			var lineCount = valueString.Count(c => c == '\n') + 1;
+			Rect rect = cursor.Allocate((lineHeight - 3) * lineCount);
 			// The name column is capped at three quarters of the row, so the value always has some
 			// room.
 			var width = Mathf.Min(component.cachedMaxPropertyWidth, rect.width * 3 / 4);
 
-			GUI.Label(new Rect(rect.xMin, rect.yMin, width, rect.height), methodName, propertyHeaderStyle);
+			GUI.Label(new Rect(rect.xMin, rect.yMin, width, rect.height), memberName, propertyHeaderStyle);
 
 			rect.x += (width + 10);
 			rect.width = width;
@@ -733,13 +733,13 @@ namespace TordeRel.CheatGui
 			bool isWritable = property.attribute.isWritable && hasPropertySetter;
 			
 			var valueString = property.returnValueOfLastCall;
-			var methodName = property.property.Name;
+			var memberName = property.property.Name;
 
-			var additionalLines = valueString.Count(c => c == '\n') + 1;
-			Rect rect = cursor.Allocate((lineHeight - 3) * additionalLines);
+			var lineCount = valueString.Count(c => c == '\n') + 1;
+			Rect rect = cursor.Allocate((lineHeight - 3) * lineCount);
 			var width = Mathf.Min(component.cachedMaxPropertyWidth, rect.width * 3 / 4);
 
-			GUI.Label(new Rect(rect.xMin, rect.yMin, width, rect.height), methodName, propertyHeaderStyle);
+			GUI.Label(new Rect(rect.xMin, rect.yMin, width, rect.height), memberName, propertyHeaderStyle);
 
 			rect.x += (width + 10);
 			rect.width = width;
@@ -860,10 +860,7 @@ namespace TordeRel.CheatGui
 				foreach (InvokableMethodArgument argument in method.arguments)
 				{
 					Func<string, int> computeArgumentNameLabelWidth = text =>
-					{
-						int computedArgumentMaxLabelWidth = Mathf.CeilToInt(labelStyle.CalcSize(new GUIContent(text)).x) + argumentTextFieldSpacing;
-						return computedArgumentMaxLabelWidth;
-					};
+						Mathf.CeilToInt(labelStyle.CalcSize(new GUIContent(text)).x) + argumentTextFieldSpacing;
 
 					var text = argument.argumentName + "[" + GetBeautifiedTypeName(argument.argumentType) + ']';
 

@@ -48,9 +48,9 @@ namespace TordeRel.CheatGui {
                 // A member counts as inherited when a base class declares it, which is what
                 // isInheritable filters on.
                 bool isInherited = type != methodInfo.DeclaringType;
-                InvokableMethod test = InvokableMethod.TryConstruct(methodInfo, isInherited, gameObject);
-                if (test != null)
-                    methods.Add(test);
+                InvokableMethod invokableMethod = InvokableMethod.TryConstruct(methodInfo, isInherited, gameObject);
+                if (invokableMethod != null)
+                    methods.Add(invokableMethod);
                 else {
                     CustomContent customContent = CustomContent.TryConstruct(methodInfo, gameObject);
                     if (customContent != null)
@@ -71,10 +71,10 @@ namespace TordeRel.CheatGui {
                 .GetProperties(bindingFlags);
             foreach (PropertyInfo propertyInfo in propertyInfos) {
                 bool isInherited = type != propertyInfo.DeclaringType;
-                DisplayableProperty trest = DisplayableProperty.TryConstruct(propertyInfo, isInherited,
+                DisplayableProperty displayableProperty = DisplayableProperty.TryConstruct(propertyInfo, isInherited,
                     gameObject);
-                if (trest != null)
-                    properties.Add(trest);
+                if (displayableProperty != null)
+                    properties.Add(displayableProperty);
             }
 
 

@@ -24,9 +24,9 @@ namespace TordeRel.CheatGui {
                 // loaded, and those are skipped.
                 if (component == null)
                     continue;
-                CheatableComponent test = CheatableComponent.TryConstruct(component, gameObject);
-                if (test != null)
-                    cheatableComponents.Add(test);
+                CheatableComponent cheatableComponent = CheatableComponent.TryConstruct(component, gameObject);
+                if (cheatableComponent != null)
+                    cheatableComponents.Add(cheatableComponent);
             }
 
 

@@ -71,10 +71,10 @@ namespace TordeRel.CheatGui {
         //                  n: if the game object is not active, we didnt clock its full state
         private void _TryAddCheatableGameObject(GameObject gameObject) {
             if (!_certainlyUnCheatableGameObjects.Contains(gameObject)) {
-                var cheatabletGameObject = CheatableGameObject.TryConstruct(gameObject);
-                if (cheatabletGameObject != null) {
+                var cheatableGameObject = CheatableGameObject.TryConstruct(gameObject);
+                if (cheatableGameObject != null) {
                     _cheatableGameObjects.Add(gameObject,
-                        new CheatableGameObjectSnapShot(cheatabletGameObject));
+                        new CheatableGameObjectSnapShot(cheatableGameObject));
                 }
                 else {
                     // An inactive object may have hidden members that pass once it is active, so

@@ -20,12 +20,12 @@ namespace TordeRel.CheatGui {
         }
 
         public Rect Allocate(GUIStyle style, string text) {
-            GUIContent gUIContent = GUIContent.none;
+            GUIContent content = GUIContent.none;
             if (!string.IsNullOrEmpty(text))
-                gUIContent = new GUIContent(text);
+                content = new GUIContent(text);
             // Height is measured at the current width, so wrapped text gets as many lines as it
             // needs.
-            return this.Allocate(style.CalcHeight(gUIContent, this.width));
+            return this.Allocate(style.CalcHeight(content, this.width));
         }
 
         public Rect Allocate(GUIStyle style, GUIContent content = null) {

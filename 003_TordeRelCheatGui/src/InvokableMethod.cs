@@ -21,14 +21,14 @@ namespace TordeRel.CheatGui {
         /// </summary>
         public object[] Arguments {
             get {
-                object[] v_ret = new object[arguments.Count];
-                int count = 0;
+                object[] result = new object[arguments.Count];
+                int index = 0;
                 foreach (var argument in arguments) {
-                    v_ret[count] = argument.argument;
-                    ++count;
+                    result[index] = argument.argument;
+                    ++index;
                 }
 
-                return v_ret;
+                return result;
             }
         }
 
@@ -50,16 +50,16 @@ namespace TordeRel.CheatGui {
 
 
             if (isCheatable) {
-                List<InvokableMethodArgument> invokableMethodArgumentAttributes =
+                List<InvokableMethodArgument> invokableMethodArguments =
                     new List<InvokableMethodArgument>();
                 ParameterInfo[] parameters = method.GetParameters();
                 // One argument for each parameter in declaration order, which the order of the
                 // Arguments array depends on.
                 foreach (ParameterInfo info in parameters)
-                    invokableMethodArgumentAttributes.Add(new InvokableMethodArgument(info));
+                    invokableMethodArguments.Add(new InvokableMethodArgument(info));
 
 
-                return new InvokableMethod(method, invokableAttribute, invokableMethodArgumentAttributes,
+                return new InvokableMethod(method, invokableAttribute, invokableMethodArguments,
                     method.ReturnType);
             }
 
