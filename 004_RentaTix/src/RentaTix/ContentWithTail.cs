@@ -23,7 +23,7 @@ namespace RentaTix
                 }
                 // Content of 1000 bytes gives a 1276-byte array with the tail starting at index
                 // 1000.
-                byte[] array = new byte[content.Length + 276];
+                byte[] array = new byte[content.Length + Tail.tailSize];
                 Array.Copy(content, array, content.Length);
                 Tail.Serialize(tail, array, content.Length);
                 return array;
@@ -32,7 +32,7 @@ namespace RentaTix
             {
                 // A value shorter than 276 bytes gives a negative length, and the allocation below
                 // throws.
-                int contentLength = value.Length - 276;
+                int contentLength = value.Length - Tail.tailSize;
 
                 content = new byte[contentLength];
                 Array.Copy(value, content, contentLength);

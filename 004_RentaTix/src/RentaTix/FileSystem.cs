@@ -74,13 +74,13 @@ namespace RentaTix
                 yield break;
             }
             implementation = GetFileSystemImplementation();
-            Async_Call async_call = new Async_Call();
-            implementation.Initialize(async_call);
-            while (async_call.result == RentaTixActionResult.Working)
+            Async_Call container = new Async_Call();
+            implementation.Initialize(container);
+            while (container.result == RentaTixActionResult.Working)
             {
                 yield return null;
             }
-            if (async_call.result == RentaTixActionResult.Ok)
+            if (container.result == RentaTixActionResult.Ok)
             {
                 isInitialized = true;
                 if (this.logMessages)

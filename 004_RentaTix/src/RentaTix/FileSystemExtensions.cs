@@ -16,18 +16,18 @@ namespace RentaTix
         {
             // Goes through FileSystem, so the source path gets the implementation's rooting and
             // waits for initialization first.
-            Async_Get Get = await FileSystem.ReadAllBytesAsync(source);
+            Async_Get container = await FileSystem.ReadAllBytesAsync(source);
 
-            // Only Error stops the copy; any other finished result passes Get.bytes on to the
-            // write.
-            if (Get.result == RentaTixActionResult.Error)
+            // Only Error stops the copy; any other finished result passes container.bytes on to
+            // the write.
+            if (container.result == RentaTixActionResult.Error)
             {
                 return RentaTixActionResult.Error;
             }
 
             // ensureDirectoryExists is not passed, so folder creation depends on
             // alwaysEnsureDirectoriesExists or the implementation.
-            RentaTixActionResult res = await FileSystem.WriteAllBytesAsync(destination, Get.bytes);
+            RentaTixActionResult res = await FileSystem.WriteAllBytesAsync(destination, container.bytes);
 
             if (res == RentaTixActionResult.Error)
             {

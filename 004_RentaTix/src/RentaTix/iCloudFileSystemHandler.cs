@@ -85,12 +85,12 @@ namespace RentaTix
             StartCoroutine(AsyncInitialize(container));
         }
 
-        private IEnumerable AsyncInitialize(Async_Call initialize)
+        private IEnumerable AsyncInitialize(Async_Call container)
         {
             if (!enableCloud)
             {
                 Log("Cloud is disabled for this Platform");
-                initialize.result = RentaTixActionResult.Ok;
+                container.result = RentaTixActionResult.Ok;
                 yield break;
             }
 
@@ -111,7 +111,7 @@ namespace RentaTix
 
             systemState = SystemState.Ready;
 
-            initialize.result = RentaTixActionResult.Ok;
+            container.result = RentaTixActionResult.Ok;
         }
 
         protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
