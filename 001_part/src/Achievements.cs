@@ -139,7 +139,7 @@ public class BridgeAchievement
 	/// </summary>
 	public void Report(float percent = 100)
 	{
-		if(!SingletonMonoBehaviour<TordeRel.GamersNetwork.GamersNetwork>.DoesInstanceExist())
+		if(!TordeRel.GamersNetwork.GamersNetwork.DoesInstanceExist())
 			return;
 		
 		TordeRel.GamersNetwork.Achievement achievement = TordeRel.GamersNetwork.GamersNetwork.GetAchievement(achievementID);
@@ -152,9 +152,9 @@ public class BridgeAchievement
 			TordeRel.GamersNetwork.GamersNetwork.ReportAchievement(achievementID, percent);
 		
 			// The popup is only shown while a LevelController exists, that is inside a level.
-			if(SingletonMonoBehaviour<LevelController>.DoesInstanceExist())
+			if(LevelController.DoesInstanceExist())
 			{
-				SingletonMonoBehaviour<LevelController>.Instance.ShowAchievementPopup(this);
+				LevelController.Instance.ShowAchievementPopup(this);
 			}
 		
 			Dictionary<string, string> dic = new Dictionary<string, string>();

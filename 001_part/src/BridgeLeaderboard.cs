@@ -35,11 +35,11 @@ public static class MemberNames
 	/// </summary>
 	public static void Set<T>(T obj)
 	{
-		foreach( var t in typeof(T).GetFields(BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance))
+		foreach( var field in typeof(T).GetFields(BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance))
 		{
-			if(typeof(IMemberName).IsAssignableFrom(t.FieldType))
+			if(typeof(IMemberName).IsAssignableFrom(field.FieldType))
 			{
-				((IMemberName) t.GetValue(obj)).MemberName = t.Name;
+				((IMemberName) field.GetValue(obj)).MemberName = field.Name;
 			}
 		}
 	}
@@ -52,11 +52,11 @@ public static class MemberList
 	{
 		List<T> list = new List<T>();
 		// Uses the runtime type, and null fields are added as null entries.
-		foreach( var t in obj.GetType().GetFields(BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance))
+		foreach( var field in obj.GetType().GetFields(BindingFlags.GetField | BindingFlags.Public | BindingFlags.Instance))
 		{
-			if(typeof(T).IsAssignableFrom(t.FieldType))
+			if(typeof(T).IsAssignableFrom(field.FieldType))
 			{
-				list.Add ((T) t.GetValue(obj));
+				list.Add ((T) field.GetValue(obj));
 			}
 		}
 		return list;

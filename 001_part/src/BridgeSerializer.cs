@@ -14,8 +14,8 @@ public class BridgeLinkCounter : System.Collections.Generic.Dictionary<BridgeLin
 	public BridgeLinkCounter()	{ SetZero(); }
 	public void SetZero()
 	{
-		foreach(BridgeLinkType bt in Enum.GetValues(typeof(BridgeLinkType)))
-			this[bt]=0;
+		foreach(BridgeLinkType linkType in Enum.GetValues(typeof(BridgeLinkType)))
+			this[linkType]=0;
 	}
 }
 
@@ -52,10 +52,10 @@ public class BridgeSerializer
 				BridgeSaveDataHeader header = new BridgeSaveDataHeader();
 				header.SetValid();
 
-				BridgeConstructorSerializer m = new BridgeConstructorSerializer();
+				BridgeConstructorSerializer serializer = new BridgeConstructorSerializer();
 
-				m.SerializeWithLengthPrefix(file, header, header.GetType(), PrefixStyle.Fixed32, 0);
-				m.SerializeWithLengthPrefix(file, bridgeData, bridgeData.GetType(), PrefixStyle.Fixed32, 0);
+				serializer.SerializeWithLengthPrefix(file, header, header.GetType(), PrefixStyle.Fixed32, 0);
+				serializer.SerializeWithLengthPrefix(file, bridgeData, bridgeData.GetType(), PrefixStyle.Fixed32, 0);
 
 				file.Close();
 			}
@@ -87,8 +87,8 @@ public class BridgeSerializer
 				}
 
 				BridgeSaveDataHeader header = null;
-				BridgeConstructorSerializer m = new BridgeConstructorSerializer();
-				header = (BridgeSaveDataHeader)m.DeserializeWithLengthPrefix(file, header, typeof(BridgeSaveDataHeader), PrefixStyle.Fixed32, 0);
+				BridgeConstructorSerializer serializer = new BridgeConstructorSerializer();
+				header = (BridgeSaveDataHeader)serializer.DeserializeWithLengthPrefix(file, header, typeof(BridgeSaveDataHeader), PrefixStyle.Fixed32, 0);
 
 				// A bad header stops the read before the bridge body is touched.
 				if (!header.IsValid)
@@ -97,7 +97,7 @@ public class BridgeSerializer
 					return false;
 				}
 
-				bridgeData = (BridgeSaveData)m.DeserializeWithLengthPrefix(file, bridgeData, typeof(BridgeSaveData), PrefixStyle.Fixed32, 0);
+				bridgeData = (BridgeSaveData)serializer.DeserializeWithLengthPrefix(file, bridgeData, typeof(BridgeSaveData), PrefixStyle.Fixed32, 0);
 			}
 		}
 		catch(Exception e)

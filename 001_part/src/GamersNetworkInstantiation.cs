@@ -25,21 +25,21 @@ public class GamersNetworkInstantiation :  SingletonMonoBehaviour<GamersNetworkI
 	/// </summary>
 	public void OnEnable()
 	{
-		if(SingletonMonoBehaviour<GamersNetwork>.DoesInstanceExist())
+		if(GamersNetwork.DoesInstanceExist())
 		{
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticated += _OnPlayerLoggedIn;
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerLoggedOut += _OnPlayerLoggedOut;
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticationFailed += _OnAuthenticationFailed;
+			GamersNetwork.Instance.OnPlayerAuthenticated += _OnPlayerLoggedIn;
+			GamersNetwork.Instance.OnPlayerLoggedOut += _OnPlayerLoggedOut;
+			GamersNetwork.Instance.OnPlayerAuthenticationFailed += _OnAuthenticationFailed;
 		}
 	}
 	
 	public void OnDisable()
 	{
-		if(SingletonMonoBehaviour<GamersNetwork>.DoesInstanceExist())
+		if(GamersNetwork.DoesInstanceExist())
 		{
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticated -= _OnPlayerLoggedIn;
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerLoggedOut -= _OnPlayerLoggedOut;
-			SingletonMonoBehaviour<GamersNetwork>.Instance.OnPlayerAuthenticationFailed -= _OnAuthenticationFailed;
+			GamersNetwork.Instance.OnPlayerAuthenticated -= _OnPlayerLoggedIn;
+			GamersNetwork.Instance.OnPlayerLoggedOut -= _OnPlayerLoggedOut;
+			GamersNetwork.Instance.OnPlayerAuthenticationFailed -= _OnAuthenticationFailed;
 		}
 	}
 

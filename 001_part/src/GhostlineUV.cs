@@ -14,10 +14,10 @@ public class GhostlineUV : MonoBehaviour
 		_end = transform.Find("End");
 		
 		// scale thge texture to the length of the line
-		var s = _line.material.mainTextureScale;
+		var textureScale = _line.material.mainTextureScale;
 		// One texture repeat per 2 units of length, e.g. a 6-unit line gets a scale of 3.
-		s.x = Vector3.Distance(transform.position, _end.position)/2;
-		_line.material.mainTextureScale = s;
+		textureScale.x = Vector3.Distance(transform.position, _end.position)/2;
+		_line.material.mainTextureScale = textureScale;
 	}
 	
 	// Update is called once per frame

@@ -257,7 +257,7 @@ public class StartMenuButtonHandler : ButtonHandler
 			break;
 		case "LeaderboardButton":
 			FlurryHelper.LogButtonPressed("ShowLeaderboards");
-			GamersNetwork.ShowLeaderboard((string)null);
+			GamersNetwork.ShowLeaderboard(null);
 			break;
 		case "GamersNetworkButton":			
 			if (useGooglePlusSubmenu)
