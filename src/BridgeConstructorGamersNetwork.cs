@@ -22,7 +22,7 @@ public class BridgeConstructorGamersNetwork : GamersNetwork
 	{
 		IGamersNetworkImplementation implementation = null;
 
-		if((useDebugImplementation || UnityEngine.Application.isEditor) && !disableDebugImplementation)
+		if((useDebugImplementation || Application.isEditor) && !disableDebugImplementation)
 		{
 			implementation = GetComponent<GamersNetworkImplementation_Debug> ();
 		}

@@ -216,7 +216,7 @@ namespace TordeRel.CheatGui
 
 			// Disabling the component hides the panel. OnDisable drops the component list, and
 			// OnEnable finds the components again.
-			if (GUI.Button(new Rect(Screen.width - buttonWidth, 0, buttonWidth, Screen.height * 0.1f), "x", buttonStyle))
+			if (GUI.Button(new Rect(Screen.width - buttonWidth, 0, buttonWidth, buttonHeight), "x", buttonStyle))
 				enabled = false;
 
 			// The multipliers 2, 3 and 5 leave gaps between button groups. The α toggle sits near

@@ -60,14 +60,14 @@ namespace RentaTix
             {
                 yield break;
             }
-            if (SyncState != TordeRel.Coroutines.CustomCoroutines.SyncState.Running)
+            if (SyncState != CustomCoroutines.SyncState.Running)
             {
-                StartSyncronization(TordeRel.Coroutines.CustomCoroutines.SyncMode.StartNowSkipIfAlreadyRunning);
+                StartSyncronization(CustomCoroutines.SyncMode.StartNowSkipIfAlreadyRunning);
             }
             yield return WaitForServiceSync(this);
         }
 
-        protected override IEnumerable Sync(TordeRel.Coroutines.CustomCoroutines.SyncMode mode)
+        protected override IEnumerable Sync(CustomCoroutines.SyncMode mode)
         {
             if (isInitialized)
             {
